@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
@@ -80,8 +79,8 @@ namespace TileGame
 
             // The x clamp stops at width-1, but the y clamp allows Map.height, so mty can be one
             // row past the last index.
-            mtx = MathUtil.Clamp(mtx, 0, Map.width-1);
-            mty = MathUtil.Clamp(mty, 0, Map.height);
+            mtx = MathUtil.Clamp(mtx, 0, Map.MAP_WIDTH-1);
+            mty = MathUtil.Clamp(mty, 0, Map.MAP_HEIGHT);
 
             if (mos.LeftButton == ButtonState.Pressed &&
                 old_mos.LeftButton == ButtonState.Released)
@@ -227,11 +226,11 @@ namespace TileGame
             for (int y = -8; y < 8; y++)
             {
                 j = map.tile_y + y;
-                if (j < 0 || j >= Map.height) continue;
+                if (j < 0 || j >= Map.MAP_HEIGHT) continue;
                 for (int x = -10; x < 10; x++)
                 {
                     i = map.tile_x + x;
-                    if (i < 0 || i >= Map.width) continue;
+                    if (i < 0 || i >= Map.MAP_WIDTH) continue;
                     // Null means the cell has no collision, so nothing is drawn there.
                     if (map.CDtiles[i, j] == null) continue;
                     cf = map.CDtiles[i, j].collideFlag;
