@@ -77,10 +77,9 @@ namespace TileGame
             // Get map coordinates for where the mouse is
             map.ScreenPosToWorldTile(mosV, ref mtx, ref mty);
 
-            // The x clamp stops at width-1, but the y clamp allows Map.height, so mty can be one
-            // row past the last index.
+            // Both clamps stop at the last column and row.
             mtx = MathUtil.Clamp(mtx, 0, Map.MAP_WIDTH-1);
-            mty = MathUtil.Clamp(mty, 0, Map.MAP_HEIGHT);
+            mty = MathUtil.Clamp(mty, 0, Map.MAP_HEIGHT-1);
 
             if (mos.LeftButton == ButtonState.Pressed &&
                 old_mos.LeftButton == ButtonState.Released)
@@ -168,8 +167,8 @@ namespace TileGame
                         !text.is_over_text)
                         map.DeleteCollisionTile(mtx, mty);
 
-                    // selected is passed through unchanged, and it may be -1 or -2 here.
-                    if (mouseClick)
+                    // A cell is marked only when an entry is selected.
+                    if (selected >= 0 && mouseClick)
                         map.AddCollisionTile(mtx, mty, selected);
                     break;
                 case InType.pick_image :
@@ -337,7 +336,7 @@ namespace TileGame
                     // The .txt suffix is added when missing, so "level1" becomes "level1.txt".
                     // Files are read from and written to under the Content folder.
                     if (inputStr.GetLast(4) != ".txt") inputStr += ".txt";
-                    string temp_string = "Content\\\\" + inputStr;
+                    string temp_string = System.IO.Path.Combine("Content", inputStr);
                     if (input_action == InType.save)
                     {
                         map.SaveMap_TXT(temp_string);

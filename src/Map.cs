@@ -364,9 +364,8 @@ namespace TileGame
                 AddTile(MAP_WIDTH-1, i2, i);
             }
 
-            // Top and bottom rows cover x = 1 to MAP_WIDTH - 3, so column MAP_WIDTH - 2 gets no
-            // border tile at y = 0 or y = MAP_HEIGHT - 1.
-            for (int i2 = 1; i2 < MAP_WIDTH-2; i2++)
+            // Top and bottom rows cover x = 1 to MAP_WIDTH - 2, between the two columns.
+            for (int i2 = 1; i2 < MAP_WIDTH-1; i2++)
             {
                 AddTile(i2, 0, i);
                 AddTile(i2, MAP_HEIGHT-1, i);
