@@ -14,7 +14,7 @@ namespace TileGame
     /// <summary>
     /// Owns the tile grid, the parallel collision grid and the sheet definitions; both grids are
     /// indexed [x, y] with x in 0..MAP_WIDTH-1 and y in 0..MAP_HEIGHT-1, and no method here checks
-    /// coordinates, so out-of-range values throw.
+    /// the coordinates it is given, so out-of-range values throw.
     /// </summary>
     class Map
     {
@@ -241,11 +241,11 @@ namespace TileGame
             tiles[x, y].scale = 1;
             tiles[x, y].tint = Color.White;
 
-            // The footprint runs right and down from (x, y); near the right or bottom edge it can
-            // go past the grid and throw.
-            for (int j = y; j < y + sheet[index].tiles_high; j++)
+            // The footprint runs right and down from (x, y) and stops at the grid's right and
+            // bottom edges.
+            for (int j = y; j < y + sheet[index].tiles_high && j < MAP_HEIGHT; j++)
             {
-                for (int i = x; i < x + sheet[index].tiles_wide; i++)
+                for (int i = x; i < x + sheet[index].tiles_wide && i < MAP_WIDTH; i++)
                 {
                     AddCollisionTile(i, j, index);
                 }
@@ -278,9 +278,9 @@ namespace TileGame
 
             // Clears the footprint of the tile's own sheet entry, which also wipes collision cells
             // written by neighbouring tiles that overlap it.
-            for (int j = y; j < y + sheet[tiles[x,y].index].tiles_high; j++)
+            for (int j = y; j < y + sheet[tiles[x,y].index].tiles_high && j < MAP_HEIGHT; j++)
             {
-                for (int i = x; i < x + sheet[tiles[x,y].index].tiles_wide ; i++)
+                for (int i = x; i < x + sheet[tiles[x,y].index].tiles_wide && i < MAP_WIDTH; i++)
                 {
                     DeleteCollisionTile(i, j);
                 }
@@ -406,29 +406,29 @@ namespace TileGame
             // call.
             tile_offset -= (scroll_speed * 4);
 
-            // Wrapping only steps one tile per call and resets to the edge value, dropping any
-            // excess, so speeds above 16 lose distance.
+            // Wrapping steps one tile per call and keeps the remainder, which holds for speeds of
+            // up to 16; the editor's fastest is 10.
             if (tile_offset.X < 0)
             {
-                tile_offset.X = 63;
+                tile_offset.X += 64;
                 tile_x += 1;
             }
 
             if (tile_offset.X >= 64)
             {
-                tile_offset.X = 0;
+                tile_offset.X -= 64;
                 tile_x -= 1;
             }
             
             if (tile_offset.Y < 0)
             {
-                tile_offset.Y = 63;
+                tile_offset.Y += 64;
                 tile_y += 1;
             }
 
             if (tile_offset.Y >= 64)
             {
-                tile_offset.Y = 0;
+                tile_offset.Y -= 64;
                 tile_y -= 1;
             }
 
@@ -570,6 +570,10 @@ namespace TileGame
             // MAP_WIDTH x MAP_HEIGHT.
             int width = MAP_WIDTH;
             int height = MAP_HEIGHT;
+
+            // A name with no file leaves the map as it is.
+            if (!File.Exists(fileName))
+                return;
 
             // Loads on top of the current grids without clearing them, so cells not in the file
             // keep their contents.

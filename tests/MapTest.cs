@@ -29,6 +29,12 @@ namespace TileGame.Tests
 
             Assert.Null(map.tiles[100, 50]);
             Assert.Null(map.CDtiles[101, 51]);
+
+            // On the right border column the footprint stops at the grid's edge.
+            map.AddTile(Map.MAP_WIDTH - 1, 50, CONCRETE);
+            Assert.Equal(CollideFlag.solid, map.CDtiles[Map.MAP_WIDTH - 1, 51].collideFlag);
+            map.DeleteTile(Map.MAP_WIDTH - 1, 50);
+            Assert.Null(map.CDtiles[Map.MAP_WIDTH - 1, 51]);
         }
 
         [Fact]
@@ -62,7 +68,7 @@ namespace TileGame.Tests
             map.Update(new GameTime(), ref speed);
 
             Assert.Equal(101, map.tile_x);
-            Assert.Equal(new Vector2(63, 4), map.tile_offset);
+            Assert.Equal(new Vector2(60, 4), map.tile_offset);
             int a = 0, b = 0;
             map.ScreenPosToWorldTile(map.WorldTileToScreenPos(103, 48) + new Vector2(10, 10), ref a, ref b);
             Assert.Equal(new Point(103, 48), new Point(a, b));
@@ -100,6 +106,8 @@ namespace TileGame.Tests
             Map loaded = Started.NewMap();
             loaded.LoadMap_TXT(file);
             File.Delete(file);
+            // Loading a name that has no file changes nothing.
+            loaded.LoadMap_TXT(file);
 
             Assert.Equal(new Point(30, 40), new Point(loaded.startData.x, loaded.startData.y));
             Assert.Equal(new Point(30, 40), new Point(loaded.tile_x, loaded.tile_y));
