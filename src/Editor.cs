@@ -94,7 +94,7 @@ namespace TileGame
             if (text.is_over_text) mouseClick = false;
 
             //Assume edit_map
-            bool ok_to_multiply = true;
+            bool move_tile = true;
             // Scrolling happens only when the keyboard branch of edit_map sets scroll_speed, so
             // every other mode holds the map still.
             scroll_speed = Vector2.Zero;
@@ -110,20 +110,20 @@ namespace TileGame
                     {
                         // Left Shift calls Offset and Right Shift calls Offset2. If both are held,
                         // Right Shift wins.
-                        if (Game1.KeyDown(Keys.RightShift)) ok_to_multiply = false;
+                        if (Game1.KeyDown(Keys.RightShift)) move_tile = false;
                         // Use shift key to move tiles with the mouse.
                         // left, right, up, down to move
                         if (Game1.KeyDown(Keys.Right))
-                            if (ok_to_multiply) map.Offset(mtx, mty, 1, 0);
+                            if (move_tile) map.Offset(mtx, mty, 1, 0);
                             else map.Offset2(mtx, mty, 1, 0);
                         if (Game1.KeyDown(Keys.Left))
-                            if (ok_to_multiply) map.Offset(mtx, mty, -1, 0);
+                            if (move_tile) map.Offset(mtx, mty, -1, 0);
                             else map.Offset2(mtx, mty, -1, 0);
                         if (Game1.KeyDown(Keys.Down))
-                            if (ok_to_multiply) map.Offset(mtx, mty, 0, 1);
+                            if (move_tile) map.Offset(mtx, mty, 0, 1);
                             else map.Offset2(mtx, mty, 0, 1);
                         if (Game1.KeyDown(Keys.Up))
-                            if (ok_to_multiply) map.Offset(mtx, mty, 0, -1);
+                            if (move_tile) map.Offset(mtx, mty, 0, -1);
                             else map.Offset2(mtx, mty, 0, -1);
 
                         if (Game1.KeyPressed(Keys.Delete) || Game1.KeyPressed(Keys.Back))
@@ -336,14 +336,14 @@ namespace TileGame
                     // The .txt suffix is added when missing, so "level1" becomes "level1.txt".
                     // Files are read from and written to under the Content folder.
                     if (inputStr.GetLast(4) != ".txt") inputStr += ".txt";
-                    string temp_string = System.IO.Path.Combine("Content", inputStr);
+                    string file_path = System.IO.Path.Combine("Content", inputStr);
                     if (input_action == InType.save)
                     {
-                        map.SaveMap_TXT(temp_string);
+                        map.SaveMap_TXT(file_path);
                     }
                     else
                     {
-                        map.LoadMap_TXT(temp_string);
+                        map.LoadMap_TXT(file_path);
                     }
                     inputStr = "";
                     input_action = InType.edit_map;
