@@ -217,10 +217,10 @@ namespace TileGame
             CollideFlag cf;
             int i, j;
             // The grid covers x from -10 to 9 and y from -8 to 7, which is 20 by 16 cells of 64
-            // pixels each. The view centres on map.tile_x and map.tile_y, and 368 and 268 are the
-            // screen offsets of the centre tile.
-            float offX = map.tile_offset.X + 368;
-            float offY = map.tile_offset.Y + 268;
+            // pixels each. The view centres on map.tile_x and map.tile_y, and Map.xoff and
+            // Map.yoff are the screen offsets of the centre tile.
+            float offX = map.tile_offset.X + Map.xoff;
+            float offY = map.tile_offset.Y + Map.yoff;
             Vector2 p;
             for (int y = -8; y < 8; y++)
             {
@@ -273,10 +273,7 @@ namespace TileGame
                 closestRectIndex = -1;
                 for (i = 0; i < map.num_sheet_defs; i++)
                 {
-                    r = new Rectangle((int)(map.sheet[i].rect.X * scale), (int)(map.sheet[i].rect.Y * scale),
-                                      (int)(map.sheet[i].rect.Width * scale), (int)(map.sheet[i].rect.Height * scale));
-                    // This overwrites the scaled rect with the unscaled one. The centre is scaled
-                    // on the next lines instead.
+                    // The centre of the unscaled rect is scaled on the next lines.
                     r = map.sheet[i].rect;
                     v = new Vector2(r.X + r.Width / 2, r.Y + r.Height / 2);
                     dif = mosV - (v * scale);
