@@ -74,10 +74,10 @@ namespace TileGame
             CDtiles = new CollisionTileType[MAP_WIDTH, MAP_HEIGHT];
 
             tile_offset = Vector2.Zero;
-            // This sets the starting column to 100 because MAP_HEIGHT is 100; the value is then
-            // copied into startData as the default start.
-            tile_x = MAP_HEIGHT;
-            tile_y = 50;
+            // The view starts at the centre of the map, which is then copied into startData as the
+            // default start.
+            tile_x = MAP_WIDTH / 2;
+            tile_y = MAP_HEIGHT / 2;
 
             startData = new StartData();
             startData.x = tile_x;
@@ -355,20 +355,20 @@ namespace TileGame
 
 
         //obnoxious border to mitigate main character escaping boundaries
-        public void CreateSafetyBarrier(int i)
+        public void CreateSafetyBarrier(int index)
         {
             // Left and right columns cover every row, corners included.
-            for (int i2 = 0; i2 < MAP_HEIGHT; i2++)
+            for (int i = 0; i < MAP_HEIGHT; i++)
             {
-                AddTile(0, i2, i);
-                AddTile(MAP_WIDTH-1, i2, i);
+                AddTile(0, i, index);
+                AddTile(MAP_WIDTH-1, i, index);
             }
 
             // Top and bottom rows cover x = 1 to MAP_WIDTH - 2, between the two columns.
-            for (int i2 = 1; i2 < MAP_WIDTH-1; i2++)
+            for (int i = 1; i < MAP_WIDTH-1; i++)
             {
-                AddTile(i2, 0, i);
-                AddTile(i2, MAP_HEIGHT-1, i);
+                AddTile(i, 0, index);
+                AddTile(i, MAP_HEIGHT-1, index);
             }
         }
 
@@ -377,10 +377,10 @@ namespace TileGame
         /// Inverse of ScreenPosToWorldTile; e.g. the tile at (tile_x + 1, tile_y) with zero offset
         /// lands at (432, 268).
         /// </summary>
-        public Vector2 WorldTileToScreenPos(int a, int b)
+        public Vector2 WorldTileToScreenPos(int x, int y)
         {
-            int xdiff = (a - tile_x) * 64;
-            int ydiff = (b - tile_y) * 64;
+            int xdiff = (x - tile_x) * 64;
+            int ydiff = (y - tile_y) * 64;
 
             Vector2 ret = new Vector2(tile_offset.X + xoff, tile_offset.Y + yoff);
             ret.X += xdiff;
@@ -389,15 +389,15 @@ namespace TileGame
             return ret;
         }
 
-        public void ScreenPosToWorldTile(Vector2 pos, ref int a, ref int b)
+        public void ScreenPosToWorldTile(Vector2 pos, ref int x, ref int y)
         {
             pos.X -= (tile_offset.X + xoff);
             pos.Y -= (tile_offset.Y + yoff);
 
             // The cast truncates toward zero, so points just left of or above the anchor map to
             // the anchor tile, not to the one before it.
-            a = (int)((pos.X / 64) + tile_x);
-            b = (int)((pos.Y / 64) + tile_y);
+            x = (int)((pos.X / 64) + tile_x);
+            y = (int)((pos.Y / 64) + tile_y);
         }
 
         public void Update(GameTime gameTime, ref Vector2 scroll_speed)
