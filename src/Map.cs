@@ -487,7 +487,6 @@ namespace TileGame
         {
             using (StreamWriter file = new StreamWriter(fileName))
             {
-                Int32 dummy_int;
                 // Writes the constant size, not the size read by LoadMap_TXT.
                 int w = MAP_WIDTH;
                 int h = MAP_HEIGHT;
@@ -550,9 +549,8 @@ namespace TileGame
                             file.Write(y.ToString() + ",");
                             file.WriteLine();
                             
-                            dummy_int = (int)CDtiles[x, y].collideFlag;
                             file.Write("COLLIDEFLAG,");
-                            file.Write(dummy_int.ToString() + ",");
+                            file.Write(((int)CDtiles[x, y].collideFlag).ToString() + ",");
                             file.WriteLine();
 
                             file.Write("CDINDEX,");
@@ -598,7 +596,6 @@ namespace TileGame
                 // of these writes to cell (0, 0).
                 int x = 0, y = 0;
                 int u = 0, v = 0;
-                int r, g, b, a;
 
                 while (!file.EndOfStream)
                 {
@@ -644,14 +641,10 @@ namespace TileGame
                             break;
 
                         case ("TINT"):
-                            r = Convert.ToByte(pArray[1]);
-                            g = Convert.ToByte(pArray[2]);
-                            b = Convert.ToByte(pArray[3]);
-                            a = Convert.ToByte(pArray[4]);
-                            tiles[x, y].tint.R = (byte)r;
-                            tiles[x, y].tint.G = (byte)g;
-                            tiles[x, y].tint.B = (byte)b;
-                            tiles[x, y].tint.A = (byte)a;
+                            tiles[x, y].tint.R = Convert.ToByte(pArray[1]);
+                            tiles[x, y].tint.G = Convert.ToByte(pArray[2]);
+                            tiles[x, y].tint.B = Convert.ToByte(pArray[3]);
+                            tiles[x, y].tint.A = Convert.ToByte(pArray[4]);
                             break;
 
                         case ("CDXY"):
@@ -662,8 +655,7 @@ namespace TileGame
                             break;
 
                         case ("COLLIDEFLAG"):
-                            int dummy_int = Convert.ToInt32(pArray[1]);
-                            CDtiles[u, v].collideFlag = (CollideFlag)dummy_int;
+                            CDtiles[u, v].collideFlag = (CollideFlag)Convert.ToInt32(pArray[1]);
                             break;
 
                         case ("CDINDEX"):
